@@ -15,8 +15,8 @@ namespace KAcMaansBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -275,7 +275,7 @@ namespace KAcMaansBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
             int resultado = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
             if (resultado == 1)
@@ -483,10 +483,10 @@ namespace KAcMaansBD
 
         #endregion
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA; g_valueB = valueB;
-            ServiceWrapper<ServiceReference.IKAcMaansWCF> sc = new ServiceWrapper<ServiceReference.IKAcMaansWCF>(valueA, valueB);
+            g_host = host; g_port = port;
+            ServiceWrapper<ServiceReference.IKAcMaansWCF> sc = new ServiceWrapper<ServiceReference.IKAcMaansWCF>(host, port);
             com = sc.Channel;
         }
 
@@ -510,7 +510,7 @@ namespace KAcMaansBD
     [Guid("65802457-B833-4B22-9474-6F9C1F6FCD05")]
     public interface IKAcMaans
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
