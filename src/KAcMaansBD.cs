@@ -128,7 +128,7 @@ namespace KAcMaansBD
             }
             catch (TimeoutException c)
             {
-                throw new System.Runtime.InteropServices.COMException(c.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(c.GetType().FullName + MensajeInactividad);
             }
             catch (Exception d)
             {
@@ -153,7 +153,7 @@ namespace KAcMaansBD
             }
             catch (TimeoutException c)
             {
-                throw new System.Runtime.InteropServices.COMException(c.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(c.GetType().FullName + MensajeInactividad);
             }
             catch (Exception d)
             {
@@ -178,7 +178,7 @@ namespace KAcMaansBD
             }
             catch (TimeoutException c)
             {
-                throw new System.Runtime.InteropServices.COMException(c.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(c.GetType().FullName + MensajeInactividad);
             }
             catch (Exception d)
             {
@@ -203,7 +203,7 @@ namespace KAcMaansBD
             }
             catch (TimeoutException c)
             {
-                throw new System.Runtime.InteropServices.COMException(c.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(c.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -227,7 +227,7 @@ namespace KAcMaansBD
             }
             catch (TimeoutException c)
             {
-                throw new System.Runtime.InteropServices.COMException(c.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(c.GetType().FullName + MensajeInactividad);
             }
             catch (Exception a)
             {
@@ -271,7 +271,7 @@ namespace KAcMaansBD
             }
         }
 
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         private void InicializaServer()
         {
@@ -305,11 +305,11 @@ namespace KAcMaansBD
             }
             catch (CommunicationException e)
             {
-                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + MensajeInactividad);
             }
             catch (TimeoutException d)
             {
-                throw new System.Runtime.InteropServices.COMException(d.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(d.GetType().FullName + MensajeInactividad);
             }
             catch (Exception a)
             {
@@ -329,11 +329,11 @@ namespace KAcMaansBD
             }
             catch (CommunicationException b)
             {
-                throw new System.Runtime.InteropServices.COMException(b.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(b.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException c)
             {
-                throw new System.Runtime.InteropServices.COMException(c.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(c.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception a)
             {
@@ -353,11 +353,11 @@ namespace KAcMaansBD
             }
             catch (CommunicationException b)
             {
-                throw new System.Runtime.InteropServices.COMException(b.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(b.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException c)
             {
-                throw new System.Runtime.InteropServices.COMException(c.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(c.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception a)
             {
@@ -380,11 +380,11 @@ namespace KAcMaansBD
             }
             catch (CommunicationException e)
             {
-                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException d)
             {
-                throw new System.Runtime.InteropServices.COMException(d.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(d.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception b)
             {
@@ -406,11 +406,11 @@ namespace KAcMaansBD
             }
             catch (CommunicationException e)
             {
-                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException d)
             {
-                throw new System.Runtime.InteropServices.COMException(d.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(d.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception b)
             {
@@ -431,11 +431,11 @@ namespace KAcMaansBD
             }
             catch (CommunicationException b)
             {
-                throw new System.Runtime.InteropServices.COMException(b.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(b.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException d)
             {
-                throw new System.Runtime.InteropServices.COMException(d.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(d.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception a)
             {
