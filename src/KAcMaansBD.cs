@@ -397,8 +397,7 @@ namespace KAcMaansBD
             try
             {
                 object[] aDataIN = (object[])pDataIN;
-                int resultado = com.GenerarRMT(aDataIN);
-                return resultado;
+                return com.GenerarRMT(aDataIN);
             }
             catch (FaultException c)
             {
@@ -486,8 +485,7 @@ namespace KAcMaansBD
         public void Set_Appserver(string host, string port)
         {
             g_host = host; g_port = port;
-            ServiceWrapper<ServiceReference.IKAcMaansWCF> sc = new ServiceWrapper<ServiceReference.IKAcMaansWCF>(host, port);
-            com = sc.Channel;
+            com = new ServiceWrapper<ServiceReference.IKAcMaansWCF>(host, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e) { }
