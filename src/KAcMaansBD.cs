@@ -28,9 +28,9 @@ namespace KAcMaansBD
                 else
                     return obj;
             }
-            catch (FaultException exc)
+            catch (FaultException e)
             {
-                throw new COMException(exc.Message);
+                throw new COMException(e.Message);
             }
             catch (CommunicationException)
             {
@@ -78,9 +78,9 @@ namespace KAcMaansBD
                 Params = "";
                 return resultado;
             }
-            catch (FaultException c)
+            catch (FaultException e)
             {
-                throw new System.Runtime.InteropServices.COMException(c.Message);
+                throw new System.Runtime.InteropServices.COMException(e.Message);
             }
             catch (CommunicationException)
             {
@@ -96,9 +96,9 @@ namespace KAcMaansBD
                 Params = "";
                 return resultado;
             }
-            catch (Exception d)
+            catch (Exception e)
             {
-                throw new System.Runtime.InteropServices.COMException(d.GetType().FullName + d.Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + e.Message);
             }
         }
 
@@ -117,22 +117,22 @@ namespace KAcMaansBD
             {
                 return com.AS_DataRequest(ProviderName, obj);
             }
-            catch (FaultException c)
+            catch (FaultException e)
             {
-                throw new System.Runtime.InteropServices.COMException(c.Message);
+                throw new System.Runtime.InteropServices.COMException(e.Message);
             }
             catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, obj);
             }
-            catch (TimeoutException c)
+            catch (TimeoutException e)
             {
-                throw new System.Runtime.InteropServices.COMException(c.GetType().FullName + MensajeInactividad);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + MensajeInactividad);
             }
-            catch (Exception d)
+            catch (Exception e)
             {
-                throw new System.Runtime.InteropServices.COMException(d.GetType().FullName + d.Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + e.Message);
             }
         }
 
@@ -142,22 +142,22 @@ namespace KAcMaansBD
             {
                 return com.AS_GetProviderNames();
             }
-            catch (FaultException c)
+            catch (FaultException e)
             {
-                throw new System.Runtime.InteropServices.COMException(c.Message);
+                throw new System.Runtime.InteropServices.COMException(e.Message);
             }
             catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
             }
-            catch (TimeoutException c)
+            catch (TimeoutException e)
             {
-                throw new System.Runtime.InteropServices.COMException(c.GetType().FullName + MensajeInactividad);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + MensajeInactividad);
             }
-            catch (Exception d)
+            catch (Exception e)
             {
-                throw new System.Runtime.InteropServices.COMException(d.GetType().FullName + d.Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + e.Message);
             }
         }
 
@@ -167,22 +167,22 @@ namespace KAcMaansBD
             {
                 return com.AS_GetParams(ProviderName, ref OwnerData);
             }
-            catch (FaultException c)
+            catch (FaultException e)
             {
-                throw new System.Runtime.InteropServices.COMException(c.Message);
+                throw new System.Runtime.InteropServices.COMException(e.Message);
             }
             catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
             }
-            catch (TimeoutException c)
+            catch (TimeoutException e)
             {
-                throw new System.Runtime.InteropServices.COMException(c.GetType().FullName + MensajeInactividad);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + MensajeInactividad);
             }
-            catch (Exception d)
+            catch (Exception e)
             {
-                throw new System.Runtime.InteropServices.COMException(d.GetType().FullName + d.Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + e.Message);
             }
         }
 
@@ -192,18 +192,18 @@ namespace KAcMaansBD
             {
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
-            catch (FaultException c)
+            catch (FaultException e)
             {
-                throw new System.Runtime.InteropServices.COMException(c.Message);
+                throw new System.Runtime.InteropServices.COMException(e.Message);
             }
             catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
-            catch (TimeoutException c)
+            catch (TimeoutException e)
             {
-                throw new System.Runtime.InteropServices.COMException(c.GetType().FullName + MensajeInactividad);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -217,21 +217,21 @@ namespace KAcMaansBD
             {
                 com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
             }
-            catch (FaultException b)
+            catch (FaultException e)
             {
-                throw new System.Runtime.InteropServices.COMException(b.Message);
+                throw new System.Runtime.InteropServices.COMException(e.Message);
             }
-            catch (CommunicationException c)
+            catch (CommunicationException e)
             {
-                throw new System.Runtime.InteropServices.COMException(c.Message);
+                throw new System.Runtime.InteropServices.COMException(e.Message);
             }
-            catch (TimeoutException c)
+            catch (TimeoutException e)
             {
-                throw new System.Runtime.InteropServices.COMException(c.GetType().FullName + MensajeInactividad);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + MensajeInactividad);
             }
-            catch (Exception a)
+            catch (Exception e)
             {
-                throw new System.Runtime.InteropServices.COMException(a.GetType().FullName + a.Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + e.Message);
             }
         }
 
@@ -249,9 +249,9 @@ namespace KAcMaansBD
                 p_data_out = resultado;
                 return retorno;
             }
-            catch (FaultException c)
+            catch (FaultException e)
             {
-                throw new System.Runtime.InteropServices.COMException(c.Message);
+                throw new System.Runtime.InteropServices.COMException(e.Message);
             }
             catch (CommunicationException e)
             {
@@ -259,15 +259,15 @@ namespace KAcMaansBD
                 p_txtError = e.Message;
                 return 0;
             }
-            catch (TimeoutException f)
+            catch (TimeoutException e)
             {
                 p_data_out = 0;
-                p_txtError = f.Message;
+                p_txtError = e.Message;
                 return 0;
             }
-            catch (Exception b)
+            catch (Exception e)
             {
-                throw new System.Runtime.InteropServices.COMException(b.Message);
+                throw new System.Runtime.InteropServices.COMException(e.Message);
             }
         }
 
@@ -299,21 +299,21 @@ namespace KAcMaansBD
                 pDataOUT = resultado;
                 return retorna;
             }
-            catch (FaultException c)
+            catch (FaultException e)
             {
-                throw new System.Runtime.InteropServices.COMException(c.Message);
+                throw new System.Runtime.InteropServices.COMException(e.Message);
             }
             catch (CommunicationException e)
             {
                 throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + MensajeInactividad);
             }
-            catch (TimeoutException d)
+            catch (TimeoutException e)
             {
-                throw new System.Runtime.InteropServices.COMException(d.GetType().FullName + MensajeInactividad);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + MensajeInactividad);
             }
-            catch (Exception a)
+            catch (Exception e)
             {
-                throw new System.Runtime.InteropServices.COMException(a.GetType().FullName + a.Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + e.Message);
             }
         }
 
@@ -323,21 +323,21 @@ namespace KAcMaansBD
             {
                 return com.BuscarFechaServidor();
             }
-            catch (FaultException c)
+            catch (FaultException e)
             {
-                throw new System.Runtime.InteropServices.COMException(c.Message);
+                throw new System.Runtime.InteropServices.COMException(e.Message);
             }
-            catch (CommunicationException b)
+            catch (CommunicationException e)
             {
-                throw new System.Runtime.InteropServices.COMException(b.GetType().FullName + "  " + MensajeInactividad);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
-            catch (TimeoutException c)
+            catch (TimeoutException e)
             {
-                throw new System.Runtime.InteropServices.COMException(c.GetType().FullName + "  " + MensajeInactividad);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
-            catch (Exception a)
+            catch (Exception e)
             {
-                throw new System.Runtime.InteropServices.COMException(a.GetType().FullName + "  " + a.Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + e.Message);
             }
         }
 
@@ -347,21 +347,21 @@ namespace KAcMaansBD
             {
                 com.ActualizarSalidas(pStCodProg);
             }
-            catch (FaultException c)
+            catch (FaultException e)
             {
-                throw new System.Runtime.InteropServices.COMException(c.Message);
+                throw new System.Runtime.InteropServices.COMException(e.Message);
             }
-            catch (CommunicationException b)
+            catch (CommunicationException e)
             {
-                throw new System.Runtime.InteropServices.COMException(b.GetType().FullName + "  " + MensajeInactividad);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
-            catch (TimeoutException c)
+            catch (TimeoutException e)
             {
-                throw new System.Runtime.InteropServices.COMException(c.GetType().FullName + "  " + MensajeInactividad);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
-            catch (Exception a)
+            catch (Exception e)
             {
-                throw new System.Runtime.InteropServices.COMException(a.GetType().FullName + "  " + a.Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + e.Message);
             }
         }
 
@@ -374,21 +374,21 @@ namespace KAcMaansBD
                 com.BuscarPathProgramaArreglo(aDataIN, pStParams, pStTipUsua, pStCodUsua, out resultado);
                 pDataOUT = resultado;
             }
-            catch (FaultException c)
+            catch (FaultException e)
             {
-                throw new System.Runtime.InteropServices.COMException(c.Message);
+                throw new System.Runtime.InteropServices.COMException(e.Message);
             }
             catch (CommunicationException e)
             {
                 throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
-            catch (TimeoutException d)
+            catch (TimeoutException e)
             {
-                throw new System.Runtime.InteropServices.COMException(d.GetType().FullName + "  " + MensajeInactividad);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
-            catch (Exception b)
+            catch (Exception e)
             {
-                throw new System.Runtime.InteropServices.COMException(b.GetType().FullName + "  " + b.Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + e.Message);
             }
         }
 
@@ -399,21 +399,21 @@ namespace KAcMaansBD
                 object[] aDataIN = (object[])pDataIN;
                 return com.GenerarRMT(aDataIN);
             }
-            catch (FaultException c)
+            catch (FaultException e)
             {
-                throw new System.Runtime.InteropServices.COMException(c.Message);
+                throw new System.Runtime.InteropServices.COMException(e.Message);
             }
             catch (CommunicationException e)
             {
                 throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
-            catch (TimeoutException d)
+            catch (TimeoutException e)
             {
-                throw new System.Runtime.InteropServices.COMException(d.GetType().FullName + "  " + MensajeInactividad);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
-            catch (Exception b)
+            catch (Exception e)
             {
-                throw new System.Runtime.InteropServices.COMException(b.GetType().FullName + "  " + b.Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + e.Message);
             }
         }
 
@@ -424,21 +424,21 @@ namespace KAcMaansBD
                 object[] aDataIN = (object[])pDataIN;
                 com.AsignaEmpresa(aDataIN);
             }
-            catch (FaultException c)
+            catch (FaultException e)
             {
-                throw new System.Runtime.InteropServices.COMException(c.Message);
+                throw new System.Runtime.InteropServices.COMException(e.Message);
             }
-            catch (CommunicationException b)
+            catch (CommunicationException e)
             {
-                throw new System.Runtime.InteropServices.COMException(b.GetType().FullName + "  " + MensajeInactividad);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
-            catch (TimeoutException d)
+            catch (TimeoutException e)
             {
-                throw new System.Runtime.InteropServices.COMException(d.GetType().FullName + "  " + MensajeInactividad);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
-            catch (Exception a)
+            catch (Exception e)
             {
-                throw new System.Runtime.InteropServices.COMException(a.GetType().FullName + "  " + a.Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + e.Message);
             }
         }
 
@@ -452,9 +452,9 @@ namespace KAcMaansBD
                 pDataOUT = resultado;
                 return retorna;
             }
-            catch (FaultException c)
+            catch (FaultException e)
             {
-                throw new System.Runtime.InteropServices.COMException(c.Message);
+                throw new System.Runtime.InteropServices.COMException(e.Message);
             }
             catch (CommunicationException)
             {
@@ -474,9 +474,9 @@ namespace KAcMaansBD
                 pDataOUT = resultado;
                 return retorna;
             }
-            catch (Exception a)
+            catch (Exception e)
             {
-                throw new System.Runtime.InteropServices.COMException(a.GetType().FullName + "  " + a.Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + e.Message);
             }
         }
 
