@@ -1,4 +1,4 @@
-// Does a Delphi caller's part: creates KAcMaansBD.KAcMaans, connects, logs in and calls each job once.
+// Does a Delphi caller's part: creates KAcMaansBD.KAcMaans, connects, logs in and makes each call once.
 // Usage: mono Example.exe host port
 using System;
 using KAcMaansBD;
